@@ -469,9 +469,9 @@ namespace RalvaNia
 
             // Any other value leaves KeyMakeBreak as the new MacrokeyContent holds it.
             if (data.Attributes["KeyMakeBreak"].Value == "KeyMake")
-                _MacroKey.KeyMakeBreak = KeyGlobal.MakeBreak.Make;
+                _MacroKey.KeyMakeBreak = KeyGlobal.MakeBreak.KeyMake;
             else if (data.Attributes["KeyMakeBreak"].Value == "KeyBreak")
-                _MacroKey.KeyMakeBreak = KeyGlobal.MakeBreak.Break;
+                _MacroKey.KeyMakeBreak = KeyGlobal.MakeBreak.KeyBreak;
 
             _MacroKey.KeyDelay = Convert.ToInt32(data.Attributes["KeyDelay"].Value);
             _MacroKey.KeyDisplay = data.Attributes["KeyDisplay"].Value;

@@ -1,0 +1,54 @@
+namespace DataCenter
+{
+    public class KeyGlobal
+    {
+        /// <summary>
+        /// The numbers are the Action values of the profile file. Application and TextMacro are
+        /// the names MainWindow uses for Program and Text; they are the same actions.
+        /// </summary>
+        public enum KeyActionType
+        {
+            NA = 0,
+            Macro = 1,
+            Program = 2,
+            Text = 3,
+            Disable = 4,
+            Application = Program,
+            TextMacro = Text
+        }
+
+        /// <summary>
+        /// The profile file stores these by name, so the names are part of its format.
+        /// </summary>
+        public enum MakeBreak
+        {
+            KeyMake,
+            KeyBreak
+        }
+
+        public enum DeviceType
+        {
+            Keyboard = 1,
+            Mouse = 2,
+            GameOperation = 3
+        }
+
+        public enum TabType
+        {
+            Macro,
+            Static,
+            Kbcolor
+        }
+
+        public enum KbColorPart
+        {
+            all,
+            KB,
+            Left,
+            Mid,
+            Right,
+            Tp,
+            LightBar
+        }
+    }
+}
