@@ -55,9 +55,9 @@ namespace DataCenter
 
             if (value.HasValue)
             {
-                if (filterCtrl.HasValue && value != filterCtrl && FilterCtrlEvent != null)
+                if (filterCtrl.HasValue && value != filterCtrl)
                 {
-                    FilterCtrlEvent(value.Value);
+                    FilterCtrlEvent?.Invoke(value.Value);
                 }
                 filterCtrl = value;
             }
@@ -66,9 +66,9 @@ namespace DataCenter
 
             if (value.HasValue)
             {
-                if (brightness.HasValue && value != brightness && BrightnessChangeEvent != null)
+                if (brightness.HasValue && value != brightness)
                 {
-                    BrightnessChangeEvent();
+                    BrightnessChangeEvent?.Invoke();
                 }
                 brightness = value;
             }
