@@ -11,6 +11,11 @@ namespace RalvaNia
         /// </summary>
         public List<KeyInfo> profileData = new List<KeyInfo>();
 
+        /// <summary>
+        /// Starts as an empty set of colours; the colour page shows its defaults for it.
+        /// </summary>
+        public DevicePage.KbColorStruct kbColorData = new DevicePage.KbColorStruct();
+
         public int ProfileIndex { get; set; }
 
         public string ProfileName { get; set; }
