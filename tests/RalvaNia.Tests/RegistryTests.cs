@@ -40,12 +40,14 @@ namespace RalvaNia.Tests
             KeyInfo text = new KeyInfo() { Device = KeyGlobal.DeviceType.Keyboard, KeyCode = 112, ActionType = KeyGlobal.KeyActionType.TextMacro, TextContent = "hello" };
             text.StartKey.Add(Step(17, KeyGlobal.MakeBreak.KeyMake, 0));
             text.SendKey.Add(Step(13, KeyGlobal.MakeBreak.KeyMake, 10));
+            KeyInfo disabled = new KeyInfo() { Device = KeyGlobal.DeviceType.Keyboard, KeyCode = 91, ActionType = KeyGlobal.KeyActionType.Disable };
 
             try
             {
                 driver.SetMacroKey(macro);
                 driver.SetLaunchApp(app);
                 driver.SetTextMacro(text);
+                driver.SetKeyDisable(disabled);
                 driver.SetKbEnableFilter();
 
                 Assert.Equal(1, Read("Keyboard\\65", "Action"));
@@ -61,6 +63,8 @@ namespace RalvaNia.Tests
                 Assert.Equal(new[] { "17 KeyMake 0" }, Read("Keyboard\\112", "StartKey"));
                 Assert.Equal(new[] { "13 KeyMake 10" }, Read("Keyboard\\112", "SendKey"));
                 Assert.Equal("hello", Read("Keyboard\\112", "Text"));
+
+                Assert.Equal(4, Read("Keyboard\\91", "Action"));
 
                 Assert.Equal(1, Read("", "KbFilter"));
                 driver.SetKbDisableFilter();
@@ -123,30 +127,40 @@ namespace RalvaNia.Tests
         const string Hotkey = @"HKEY_CURRENT_USER\Software\hotkey";
 
         [Fact]
-        public void AChangedFilterCtrlRaisesFilterCtrlEvent_TheFirstReadingDoesNot()
+        public void ChangedHotkeyValuesRaiseTheirEvents_TheFirstReadingDoesNot()
         {
             int status = -1;
             ManualResetEventSlim raised = new ManualResetEventSlim();
+            ManualResetEventSlim brightness = new ManualResetEventSlim();
 
             try
             {
                 Registry.SetValue(Hotkey, "FilterCtrl", 0, RegistryValueKind.DWord);
+                Registry.SetValue(Hotkey, "KbBrightness", 2, RegistryValueKind.DWord);
 
                 GetWmiEvent wmi = new GetWmiEvent();
                 wmi.FilterCtrlEvent += value => { status = value; raised.Set(); };
+                wmi.BrightnessChangeEvent += () => brightness.Set();
 
                 Assert.False(raised.Wait(1200));
+                Assert.False(brightness.IsSet);
 
                 Registry.SetValue(Hotkey, "FilterCtrl", 1, RegistryValueKind.DWord);
 
                 Assert.True(raised.Wait(5000));
                 Assert.Equal((int)GetWmiEvent.FilterCtrlStatus.On, status);
+                Assert.False(brightness.IsSet);
+
+                Registry.SetValue(Hotkey, "KbBrightness", 3, RegistryValueKind.DWord);
+
+                Assert.True(brightness.Wait(5000));
             }
             finally
             {
                 using (RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\hotkey", true))
                 {
                     key.DeleteValue("FilterCtrl", false);
+                    key.DeleteValue("KbBrightness", false);
                 }
             }
         }
