@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -141,11 +142,7 @@ namespace DevicePage
         {
             List<KeyInfo> keys = new List<KeyInfo>();
 
-            foreach (KeyInfo key in keyboardKeys.FindAll(HasAction))
-            {
-                keys.Add(CopyAssignment(key, NewKey(key.Device, key.KeyCode, key.KeyName)));
-            }
-            foreach (KeyInfo key in mouseKeys.FindAll(HasAction))
+            foreach (KeyInfo key in keyboardKeys.Concat(mouseKeys).Where(HasAction))
             {
                 keys.Add(CopyAssignment(key, NewKey(key.Device, key.KeyCode, key.KeyName)));
             }

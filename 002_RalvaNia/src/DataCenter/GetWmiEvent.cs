@@ -53,25 +53,29 @@ namespace DataCenter
         {
             int? value = ReadHotkey("FilterCtrl");
 
-            if (value.HasValue)
+            if (Changed(value, ref filterCtrl))
             {
-                if (filterCtrl.HasValue && value != filterCtrl)
-                {
-                    FilterCtrlEvent?.Invoke(value.Value);
-                }
-                filterCtrl = value;
+                FilterCtrlEvent?.Invoke(value.Value);
             }
 
-            value = ReadHotkey("KbBrightness");
+            if (Changed(ReadHotkey("KbBrightness"), ref brightness))
+            {
+                BrightnessChangeEvent?.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// Remembers a reading; true when it differs from the reading before it.
+        /// </summary>
+        static bool Changed(int? value, ref int? last)
+        {
+            bool changed = value.HasValue && last.HasValue && value != last;
 
             if (value.HasValue)
             {
-                if (brightness.HasValue && value != brightness)
-                {
-                    BrightnessChangeEvent?.Invoke();
-                }
-                brightness = value;
+                last = value;
             }
+            return changed;
         }
 
         static int? ReadHotkey(string name)
