@@ -776,19 +776,21 @@ namespace RalvaNia
                 return false;
             }
 
-            // On success XmlRW supplies the list through the out parameter, replacing this one.
-            _profileInfo.Clear();
+            // XmlRW fills a list of its own. It replaces _profileInfo only when the file loaded
+            // and holds profiles; otherwise _profileInfo stays as it was.
+            List<ProfileInfo> loadedInfo;
 
-            if (!XmlRW.LoadXml(fileName, out _profileInfo))
+            if (!XmlRW.LoadXml(fileName, out loadedInfo))
             {
                 return false;
             }
 
-            if (_profileInfo.Count == 0)
+            if (loadedInfo.Count == 0)
             {
                 return false;
             }
 
+            _profileInfo = loadedInfo;
             return true;
         }
 
@@ -879,6 +881,10 @@ namespace RalvaNia
                     _profileInfo[index].IsKbEnable,_profileInfo[index].IsMouseEnable);
 
                 pageMacro.LoadUi(_profileInfo[index].profileData);
+                if (Support3LedKB)
+                {
+                    pageKbcolor.LoadUi(_profileInfo[index].kbColorData);
+                }
             }
             catch (Exception e)
             {

@@ -401,6 +401,7 @@ namespace RalvaNia
                         
                         foreach (System.Xml.XmlNode data in profile.ChildNodes)
                         {
+                            if (!data.Name.Contains("Set_")) continue;
                             KeyInfo _data = new KeyInfo();
                             _data.ActionType = (KeyGlobal.KeyActionType)Convert.ToInt32(data.Attributes["Action"].Value);
 
