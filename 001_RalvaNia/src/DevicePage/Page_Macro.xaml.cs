@@ -72,7 +72,7 @@ namespace DevicePage
 
         public void DisableKbColorTag()
         {
-            tab_kbcolor.Visibility = Visibility.Collapsed;
+            SetupKbColorTag(false);
         }
 
         public void SetupKbColorTag(bool bSupport)
