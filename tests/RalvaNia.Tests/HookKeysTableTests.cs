@@ -26,9 +26,11 @@ namespace RalvaNia.Tests
         }
 
         [Fact]
-        public void OnlyUsaBuildsATable()
+        public void ALanguageWithoutATable_FindsNoKey()
         {
-            Assert.Null(new HookKeysTable(HookKeysTable.KeyLanguage.jp).KeysTableList);
+            HookKeysTable jp = new HookKeysTable(HookKeysTable.KeyLanguage.jp);
+            Assert.Equal("", jp.GetKeyDisplay(65));
+            Assert.Equal(-1, jp.GetKeyCode("A"));
         }
     }
 }

@@ -10,14 +10,15 @@ namespace DataCenter
     public class HookKeysTable
     {
         /// <summary>
-        /// Stays null unless the constructor builds a table for the chosen language.
+        /// Stays empty unless the constructor builds a table for the chosen language.
         /// </summary>
         public List<KeysTableStruct> KeysTableList;
 
         #region Constructure
         public HookKeysTable(KeyLanguage language)
         {
-            // Only usa builds a table; for uk, pa and jp KeysTableList stays null.
+            // Only usa builds a table; for uk, pa and jp KeysTableList stays empty, so every
+            // lookup finds nothing.
             switch (language)
             {
                 case KeyLanguage.usa:
@@ -25,6 +26,7 @@ namespace DataCenter
                     break;
 
                 default:
+                    KeysTableList = new List<KeysTableStruct>();
                     break;
             }
         }
