@@ -1174,8 +1174,8 @@ namespace RalvaNia
             profile_disable.Visibility = System.Windows.Visibility.Visible;
 
             // Recording states hide Save and Reset but leave the profile panel usable. Playback
-            // locks every profile action and dims the bottom row. NotLock restores the buttons and
-            // marks the page as having unsaved changes.
+            // locks every profile action and dims the bottom row. NotLock uncovers the profile
+            // panel, restores the buttons and marks the page as having unsaved changes.
             switch (state)
             {
                 case Page_KB.StaState.MacroRecordStart_TextMacroKeySelect:
@@ -1206,6 +1206,7 @@ namespace RalvaNia
                     
                 case Page_KB.StaState.NotLock:
                     IsLock = false;
+                    profile_disable.Visibility = System.Windows.Visibility.Hidden;
                     lastrow_disable.Visibility = System.Windows.Visibility.Hidden;
                     btn_clean.Visibility = System.Windows.Visibility.Visible;
                     img_clean.Visibility = System.Windows.Visibility.Visible;

@@ -212,7 +212,7 @@ namespace RalvaNia
                 for (int i = 0; i < Tmpcount; i++)
                 {
                     // Every child of root is read as a profile whatever its element name. The
-                    // Profile_ number is not used.
+                    // Profile_ number is not used: ProfileIndex is the profile's position.
                     foreach (System.Xml.XmlNode profile in root.Item(i).ChildNodes)
                     {
                         ProfileInfo _profile = new ProfileInfo();
@@ -224,7 +224,7 @@ namespace RalvaNia
                         _profile.IsKbEnable = Convert.ToBoolean(Convert.ToInt32(profile.Attributes["IsKbEnable"].Value));
                         _profile.IsMouseEnable = Convert.ToBoolean(Convert.ToInt32(profile.Attributes["IsMouseEnable"].Value));
                         _profile.ProfileIconPath = profile.Attributes["Icon"].Value;
-                        _profile.ProfileIndex = i;
+                        _profile.ProfileIndex = _profileInfo.Count;
 
                         foreach (System.Xml.XmlNode data in profile.ChildNodes)
                         {
@@ -382,6 +382,8 @@ namespace RalvaNia
             XmlNodeList root = xmlDoc.SelectNodes("root");                                 // root 下 Profile_X  複數 表示有幾個Porfile
 
             int Tmpcount = root.Count;
+            // The position of each profile among root's children, which is its ProfileIndex.
+            int profilePosition = 0;
 
             for (int i = 0; i < Tmpcount; i++)
             {
@@ -394,7 +396,7 @@ namespace RalvaNia
                         _profile.ProfileName            = profile.Attributes["Name"].Value;
                         _profile.IsSelected             = isActive;
                         _profile.ProfileIconPath        = profile.Attributes["Icon"].Value;
-                        _profile.ProfileIndex           = i;
+                        _profile.ProfileIndex           = profilePosition;
                         _profile.CurrentDevice          = Convert.ToInt32(profile.Attributes["CurrentDevice"].Value);
                         _profile.IsKbEnable             = Convert.ToBoolean(Convert.ToInt32(profile.Attributes["IsKbEnable"].Value));
                         _profile.IsMouseEnable          = Convert.ToBoolean(Convert.ToInt32(profile.Attributes["IsMouseEnable"].Value));
@@ -430,7 +432,7 @@ namespace RalvaNia
                                         {
                                             tempMacroKey.Clear();
                                             tempMacroKey = AddMacroKeyData(tempdata, tempMacroKey, KeyGlobal.KeyActionType.Text);
-                                            _data.StartKey = tempMacroKey;
+                                            _data.StartKey.AddRange(tempMacroKey);
                                         }
 
                                         if (tempdata.Name.Contains("Text"))
@@ -442,7 +444,7 @@ namespace RalvaNia
                                         {
                                             tempMacroKey.Clear();
                                             tempMacroKey = AddMacroKeyData(tempdata, tempMacroKey, KeyGlobal.KeyActionType.Text);
-                                            _data.SendKey = tempMacroKey;
+                                            _data.SendKey.AddRange(tempMacroKey);
                                         }
                                         break;
                                 }
@@ -453,6 +455,7 @@ namespace RalvaNia
                         // Later profiles are not read, even if they are also marked selected.
                         return _profile;
                     }
+                    profilePosition++;
                 }
             }
             // When no profile is selected, this returns an empty ProfileInfo rather than null.

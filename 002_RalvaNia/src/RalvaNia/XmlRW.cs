@@ -149,7 +149,7 @@ namespace RalvaNia {
                         profileInfoBuffer.IsMouseEnable = Convert.ToBoolean(Convert.ToInt32(profile.Attributes["IsMouseEnable"].Value));
                         profileInfoBuffer.ProfileIconPath = profile.Attributes["Icon"].Value;
 
-                        profileInfoBuffer.ProfileIndex = i;
+                        profileInfoBuffer.ProfileIndex = _profileInfo.Count;
 
                         foreach (XmlNode key in profile.ChildNodes) {
                             if (key.Name.Contains("Set_") == true) {
@@ -213,6 +213,8 @@ namespace RalvaNia {
             doc.Load(filename);
             XmlNodeList profileList = doc.SelectNodes("root");
             int profileCount = profileList.Count;
+            // The position of each profile among root's children, which is its ProfileIndex.
+            int profilePosition = 0;
 
             for (int i = 0; i < profileCount; i++) {
                 foreach (XmlNode profile in profileList.Item(i).ChildNodes) {
@@ -224,7 +226,7 @@ namespace RalvaNia {
                         profileInfoBuffer.ProfileName = profile.Attributes["Name"].Value;
                         profileInfoBuffer.IsSelected = IsSelected;
                         profileInfoBuffer.ProfileIconPath = profile.Attributes["Icon"].Value ;
-                        profileInfoBuffer.ProfileIndex = i;
+                        profileInfoBuffer.ProfileIndex = profilePosition;
                         profileInfoBuffer.CurrentDevice = Convert.ToInt32(profile.Attributes["CurrentDevice"].Value);
                         profileInfoBuffer.IsKbEnable = Convert.ToBoolean(Convert.ToInt32(profile.Attributes["IsKbEnable"].Value));
                         profileInfoBuffer.IsMouseEnable = Convert.ToBoolean(Convert.ToInt32(profile.Attributes["IsMouseEnable"].Value));
@@ -282,6 +284,7 @@ namespace RalvaNia {
                         }
                         return profileInfoBuffer;
                     }
+                    profilePosition++;
                 }
             }
             return profileInfoBuffer;
