@@ -3,8 +3,7 @@ namespace DataCenter
     public class KeyGlobal
     {
         /// <summary>
-        /// The numbers are the Action values of the profile file. Application and TextMacro are
-        /// the names MainWindow uses for Program and Text; they are the same actions.
+        /// The numbers are the Action values of the profile file.
         /// </summary>
         public enum KeyActionType
         {
@@ -12,9 +11,7 @@ namespace DataCenter
             Macro = 1,
             Program = 2,
             Text = 3,
-            Disable = 4,
-            Application = Program,
-            TextMacro = Text
+            Disable = 4
         }
 
         /// <summary>

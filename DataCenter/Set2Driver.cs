@@ -79,7 +79,7 @@ namespace DataCenter
 
         public void SetLaunchApp(KeyInfo key)
         {
-            using (RegistryKey subkey = CreateKey(key, KeyGlobal.KeyActionType.Application))
+            using (RegistryKey subkey = CreateKey(key, KeyGlobal.KeyActionType.Program))
             {
                 subkey.SetValue("AppEventId", key.AppEventId, RegistryValueKind.DWord);
                 subkey.SetValue("AppPath", key.AppPath, RegistryValueKind.String);
@@ -88,7 +88,7 @@ namespace DataCenter
 
         public void SetTextMacro(KeyInfo key)
         {
-            using (RegistryKey subkey = CreateKey(key, KeyGlobal.KeyActionType.TextMacro))
+            using (RegistryKey subkey = CreateKey(key, KeyGlobal.KeyActionType.Text))
             {
                 subkey.SetValue("StartKey", Steps(key.StartKey), RegistryValueKind.MultiString);
                 subkey.SetValue("SendKey", Steps(key.SendKey), RegistryValueKind.MultiString);

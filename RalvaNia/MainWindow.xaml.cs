@@ -731,10 +731,10 @@ namespace RalvaNia
                         case KeyGlobal.KeyActionType.Macro:
                             setkb.SetMacroKey(item);
                             break;
-                        case KeyGlobal.KeyActionType.Application:
+                        case KeyGlobal.KeyActionType.Program:
                             setkb.SetLaunchApp(item);
                             break;
-                        case KeyGlobal.KeyActionType.TextMacro:
+                        case KeyGlobal.KeyActionType.Text:
                             setkb.SetTextMacro(item);
                             break;
                         case KeyGlobal.KeyActionType.Disable:
@@ -845,7 +845,7 @@ namespace RalvaNia
             {
                 for (int j = 0; j < _profileInfo[i].profileData.Count; j++)
                 {
-                    if (_profileInfo[i].profileData[j].ActionType == KeyGlobal.KeyActionType.Application)
+                    if (_profileInfo[i].profileData[j].ActionType == KeyGlobal.KeyActionType.Program)
                     {
                         _profileInfo[i].profileData[j].AppEventId = Applevel;
                         Applevel++;

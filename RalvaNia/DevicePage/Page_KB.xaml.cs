@@ -194,9 +194,9 @@ namespace DevicePage
             {
                 case KeyGlobal.KeyActionType.Macro:
                     return "Macro: " + StepsText(key.MacroKey);
-                case KeyGlobal.KeyActionType.Application:
+                case KeyGlobal.KeyActionType.Program:
                     return "Program: " + key.AppPath;
-                case KeyGlobal.KeyActionType.TextMacro:
+                case KeyGlobal.KeyActionType.Text:
                     return "Text: " + key.TextContent;
                 case KeyGlobal.KeyActionType.Disable:
                     return "Disabled";
@@ -220,7 +220,7 @@ namespace DevicePage
             KeyInfo key = SelectedKey;
 
             key.ActionType = action;
-            if (action == KeyGlobal.KeyActionType.TextMacro)
+            if (action == KeyGlobal.KeyActionType.Text)
             {
                 key.TextContent = txt_text.Text;
             }
@@ -360,11 +360,11 @@ namespace DevicePage
                     break;
                 case "StartKey":
                     key.StartKey = recordSteps;
-                    SetAction(KeyGlobal.KeyActionType.TextMacro);
+                    SetAction(KeyGlobal.KeyActionType.Text);
                     break;
                 default:
                     key.SendKey = recordSteps;
-                    SetAction(KeyGlobal.KeyActionType.TextMacro);
+                    SetAction(KeyGlobal.KeyActionType.Text);
                     break;
             }
 
@@ -432,13 +432,13 @@ namespace DevicePage
             if (dlg.ShowDialog() == true)
             {
                 SelectedKey.AppPath = dlg.FileName;
-                SetAction(KeyGlobal.KeyActionType.Application);
+                SetAction(KeyGlobal.KeyActionType.Program);
             }
         }
 
         void btn_text_Click(object sender, RoutedEventArgs e)
         {
-            SetAction(KeyGlobal.KeyActionType.TextMacro);
+            SetAction(KeyGlobal.KeyActionType.Text);
         }
 
         /// <summary>
@@ -446,9 +446,9 @@ namespace DevicePage
         /// </summary>
         void txt_text_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (!IsShowingKey && SelectedKey != null && SelectedKey.ActionType == KeyGlobal.KeyActionType.TextMacro)
+            if (!IsShowingKey && SelectedKey != null && SelectedKey.ActionType == KeyGlobal.KeyActionType.Text)
             {
-                SetAction(KeyGlobal.KeyActionType.TextMacro);
+                SetAction(KeyGlobal.KeyActionType.Text);
             }
         }
 

@@ -36,8 +36,8 @@ namespace RalvaNia.Tests
             KeyInfo macro = new KeyInfo() { Device = KeyGlobal.DeviceType.Keyboard, KeyCode = 65, ActionType = KeyGlobal.KeyActionType.Macro, IsKeypressDelay = true };
             macro.MacroKey.Add(Step(66, KeyGlobal.MakeBreak.KeyMake, 0));
             macro.MacroKey.Add(Step(66, KeyGlobal.MakeBreak.KeyBreak, 30));
-            KeyInfo app = new KeyInfo() { Device = KeyGlobal.DeviceType.Mouse, KeyCode = 5, ActionType = KeyGlobal.KeyActionType.Application, AppPath = @"C:\Tools\calc.exe", AppEventId = 0x100 };
-            KeyInfo text = new KeyInfo() { Device = KeyGlobal.DeviceType.Keyboard, KeyCode = 112, ActionType = KeyGlobal.KeyActionType.TextMacro, TextContent = "hello" };
+            KeyInfo app = new KeyInfo() { Device = KeyGlobal.DeviceType.Mouse, KeyCode = 5, ActionType = KeyGlobal.KeyActionType.Program, AppPath = @"C:\Tools\calc.exe", AppEventId = 0x100 };
+            KeyInfo text = new KeyInfo() { Device = KeyGlobal.DeviceType.Keyboard, KeyCode = 112, ActionType = KeyGlobal.KeyActionType.Text, TextContent = "hello" };
             text.StartKey.Add(Step(17, KeyGlobal.MakeBreak.KeyMake, 0));
             text.SendKey.Add(Step(13, KeyGlobal.MakeBreak.KeyMake, 10));
             KeyInfo disabled = new KeyInfo() { Device = KeyGlobal.DeviceType.Keyboard, KeyCode = 91, ActionType = KeyGlobal.KeyActionType.Disable };
