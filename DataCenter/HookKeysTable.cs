@@ -22,7 +22,7 @@ namespace DataCenter
             switch (language)
             {
                 case KeyLanguage.usa:
-                    KeysTableList = CreateUsaTable(KeysTableList);
+                    KeysTableList = CreateUsaTable();
                     break;
 
                 default:
@@ -38,8 +38,7 @@ namespace DataCenter
         /// </summary>
         public string GetKeyDisplay(int KeyCode)
         {
-            int IndexCount = 0;
-            IndexCount = KeysTableList.FindLastIndex(delegate(KeysTableStruct _i)
+            int IndexCount = KeysTableList.FindLastIndex(delegate(KeysTableStruct _i)
             {
                 // Codes are kept as strings, so the int is compared in its decimal text form; 13
                 // matches "13".
@@ -58,8 +57,7 @@ namespace DataCenter
         /// </summary>
         public int GetKeyCode(string KeyDisplay)
         {
-            int IndexCount = 0;
-            IndexCount = KeysTableList.FindLastIndex(delegate(KeysTableStruct _i)
+            int IndexCount = KeysTableList.FindLastIndex(delegate(KeysTableStruct _i)
             {
                 return (_i.KeyDisplay.Equals(KeyDisplay));
             });
@@ -72,10 +70,10 @@ namespace DataCenter
         }
 
         /// <summary>
-        /// The argument is never read and a new list is always returned. Entry order decides which
-        /// duplicate FindLastIndex picks, so moving or adding entries can change lookup results.
+        /// Entry order decides which duplicate FindLastIndex picks, so moving or adding entries can
+        /// change lookup results.
         /// </summary>
-        private static List<KeysTableStruct> CreateUsaTable(List<KeysTableStruct> table)
+        private static List<KeysTableStruct> CreateUsaTable()
         {
             return new List<KeysTableStruct>()
             {

@@ -279,7 +279,6 @@ namespace RalvaNia
 
         void CheckMouseDevice()
         {
-            int iTime = 0;
             string strStatus;
             int isChecked = 0;
 
@@ -296,7 +295,6 @@ namespace RalvaNia
             while (isChecked != 1)
             {
                 System.Threading.Thread.Sleep(100);
-                iTime++;
                 isChecked = Convert.ToInt16(Registry.GetValue(@"HKEY_CURRENT_USER\Software\ComboKey\", "Checked", 0));
             }
 
@@ -402,8 +400,6 @@ namespace RalvaNia
                 }
                 else
                 {
-                    double x = Canvas.GetRight(lbl_save);
-
                     strTemp = UiStringTable.UpdateLbl(strCurrPath, "add");
                     if (strTemp != "null")
                     {
@@ -444,7 +440,6 @@ namespace RalvaNia
                         lbl_save.Content = strTemp;
                         lbl_save.FontFamily = font;
                     }
-                    x = Canvas.GetRight(lbl_save);
 
                     strTemp = UiStringTable.UpdateLbl(strCurrPath,"quit");
                     if (strTemp != "null")
@@ -507,8 +502,8 @@ namespace RalvaNia
             double dbScreenWidth = SystemParameters.PrimaryScreenWidth;
             double dbScreenHeight = SystemParameters.PrimaryScreenHeight;
 
-            double dbXScale = (double)3223 / dbScreenWidth * 1.2;
-            double dbYScale = (double)2006 / dbScreenHeight * 1.1;
+            double dbXScale = 3223 / dbScreenWidth * 1.2;
+            double dbYScale = 2006 / dbScreenHeight * 1.1;
 
             Width = _dbRawWidth / dbXScale;
             Height = _dbRawHeight / dbYScale;
@@ -997,7 +992,7 @@ namespace RalvaNia
             SaveCurrentProfile((ProfileItem)profile_box.Items[iNowIndex], xmlFileName, true);
 
 
-            for (int i = 0; i < (int)profile_box.Items.Count; i++)
+            for (int i = 0; i < profile_box.Items.Count; i++)
             {
                 ProfileItem item = (ProfileItem)profile_box.Items[i];
 
@@ -1170,7 +1165,6 @@ namespace RalvaNia
 
         void pageMacro_Lock4StaEvent(Page_KB.StaState state)
         {
-            Cursor MyCursor = System.Windows.Input.Cursors.Hand;
             profile_disable.Visibility = System.Windows.Visibility.Visible;
 
             // Recording states hide Save and Reset but leave the profile panel usable. Playback
