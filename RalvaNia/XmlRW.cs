@@ -36,27 +36,27 @@ namespace RalvaNia
             int TmpCount = 0;
             int TmpCount1 = 0;
 
-            foreach (ProfileInfo index in _profileInfo)
+            foreach (ProfileInfo _profile in _profileInfo)
             {
-                XmlElement profile = xmlDoc.CreateElement("Profile_" + index.ProfileIndex.ToString());     // <Profile_x, Name="">       < Set_x, Device="" KeyCode="" UiName="" Action="">    <Index_x KeyCode="" 
-                profile.SetAttribute("Name", index.ProfileName);                                                                                                                                      //                                                                                                        Devicd="" KeyCode="" UiNme=""  />          
+                XmlElement profile = xmlDoc.CreateElement("Profile_" + _profile.ProfileIndex.ToString());     // <Profile_x, Name="">       < Set_x, Device="" KeyCode="" UiName="" Action="">    <Index_x KeyCode="" 
+                profile.SetAttribute("Name", _profile.ProfileName);                                                                                                                                      //                                                                                                        Devicd="" KeyCode="" UiNme=""  />          
                 // Booleans are stored as 0 or 1. The loaders parse an integer first, so "True" or
                 // "False" text would make loading fail.
-                profile.SetAttribute("IsSelected", Convert.ToInt32(index.IsSelected).ToString());
+                profile.SetAttribute("IsSelected", Convert.ToInt32(_profile.IsSelected).ToString());
                 // The loaders in this class read IsSelected, not this attribute. When several
                 // profiles are selected, it ends up holding the last one's index.
-                if (index.IsSelected)
-                    root.SetAttribute("Active", index.ProfileIndex.ToString());
-                profile.SetAttribute("CurrentDevice", index.CurrentDevice.ToString());
-                profile.SetAttribute("IsKbEnable", Convert.ToInt32(index.IsKbEnable).ToString());
-                profile.SetAttribute("IsMouseEnable", Convert.ToInt32(index.IsMouseEnable).ToString());
-                profile.SetAttribute("Icon", index.ProfileIconPath);
+                if (_profile.IsSelected)
+                    root.SetAttribute("Active", _profile.ProfileIndex.ToString());
+                profile.SetAttribute("CurrentDevice", _profile.CurrentDevice.ToString());
+                profile.SetAttribute("IsKbEnable", Convert.ToInt32(_profile.IsKbEnable).ToString());
+                profile.SetAttribute("IsMouseEnable", Convert.ToInt32(_profile.IsMouseEnable).ToString());
+                profile.SetAttribute("Icon", _profile.ProfileIconPath);
                 root.AppendChild(profile);
 
                 // Reset for each profile so that Set_ numbering restarts at 1.
                 TmpCount = 0;
                 TmpCount1 = 0;
-                foreach (KeyInfo xdata in index.profileData)
+                foreach (KeyInfo xdata in _profile.profileData)
                 {
                     // Counted before the NA check, so Set_ numbers are 1-based positions in
                     // profileData and skip unassigned keys. For example, keys [Macro, NA, Text]
@@ -109,7 +109,6 @@ namespace RalvaNia
                                 break;
 
                             case KeyGlobal.KeyActionType.Text:
-                                TmpCount1 = 0;
                                 foreach (MacrokeyContent ydata in xdata.StartKey)
                                 {
                                     // No KeysGroup is written here, and AddMacroKeyData reads
@@ -120,7 +119,6 @@ namespace RalvaNia
                                     xindex.SetAttribute("KeyDelay", ydata.KeyDelay.ToString());
                                     xindex.SetAttribute("KeyDisplay", ydata.KeyDisplay);
                                     data.AppendChild(xindex);
-                                    TmpCount1++;
                                 }
 
                                 // The written order is StartKey entries, then Text, then SendKey
@@ -130,7 +128,6 @@ namespace RalvaNia
                                 xindex3.SetAttribute("TextContent", xdata.TextContent);
                                 data.AppendChild(xindex3);
 
-                                TmpCount1 = 0;
                                 foreach (MacrokeyContent ydata in xdata.SendKey)
                                 {
                                     XmlElement xindex = xmlDoc.CreateElement("SendKey");
@@ -139,7 +136,6 @@ namespace RalvaNia
                                     xindex.SetAttribute("KeyDelay", ydata.KeyDelay.ToString());
                                     xindex.SetAttribute("KeyDisplay", ydata.KeyDisplay);
                                     data.AppendChild(xindex);
-                                    TmpCount1++;
                                 }
                                 break;
                         }
@@ -153,24 +149,22 @@ namespace RalvaNia
                 {
                     // Add color page data 2017.6.6
                     XmlElement color = xmlDoc.CreateElement("ColorKb");
-                    color.SetAttribute("ActiveGroup", Convert.ToString(index.kbColorData.ActiveGroup));
-                    color.SetAttribute("Brightness", Convert.ToString(index.kbColorData.Brightness));
-                    color.SetAttribute("Mode", Convert.ToString(index.kbColorData.Mode));
+                    color.SetAttribute("ActiveGroup", Convert.ToString(_profile.kbColorData.ActiveGroup));
+                    color.SetAttribute("Brightness", Convert.ToString(_profile.kbColorData.Brightness));
+                    color.SetAttribute("Mode", Convert.ToString(_profile.kbColorData.Mode));
                     profile.AppendChild(color); // Add  < Color, ActiveGroup"">
-
-                    int j = 0;
 
                     // Group_Left.Count sets the number of groups. Every other list indexed by j
                     // must hold at least as many entries, or this loop throws.
-                    for (j = 0; j < index.kbColorData.Group_Left.Count; j++)
+                    for (int j = 0; j < _profile.kbColorData.Group_Left.Count; j++)
                     {
                         XmlElement group = xmlDoc.CreateElement("Group" + j);
-                        group.SetAttribute("Group_Left", index.kbColorData.Group_Left[j].ToString());
-                        group.SetAttribute("Group_Mid", index.kbColorData.Group_Mid[j].ToString());
-                        group.SetAttribute("Group_Right", index.kbColorData.Group_Right[j].ToString());
-                        group.SetAttribute("Group_Tp", index.kbColorData.Group_Tp[j].ToString());
-                        group.SetAttribute("Group_LightBar", index.kbColorData.Group_LightBar[j].ToString());
-                        group.SetAttribute("Group_KbAll", index.kbColorData.Group_KbAll[j].ToString());
+                        group.SetAttribute("Group_Left", _profile.kbColorData.Group_Left[j].ToString());
+                        group.SetAttribute("Group_Mid", _profile.kbColorData.Group_Mid[j].ToString());
+                        group.SetAttribute("Group_Right", _profile.kbColorData.Group_Right[j].ToString());
+                        group.SetAttribute("Group_Tp", _profile.kbColorData.Group_Tp[j].ToString());
+                        group.SetAttribute("Group_LightBar", _profile.kbColorData.Group_LightBar[j].ToString());
+                        group.SetAttribute("Group_KbAll", _profile.kbColorData.Group_KbAll[j].ToString());
 
                         color.AppendChild(group);
                     }
@@ -204,12 +198,7 @@ namespace RalvaNia
                 // an empty list and still returns true.
                 XmlNodeList root = xmlDoc.SelectNodes("root");                                 // root 下 Profile_X  複數 表示有幾個Porfile
 
-                string path = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName) + "\\oem.ini";
-                UiStringTable.GetSupport3LedKB(path);
-
-                int Tmpcount = root.Count;
-
-                for (int i = 0; i < Tmpcount; i++)
+                for (int i = 0; i < root.Count; i++)
                 {
                     // Every child of root is read as a profile whatever its element name. The
                     // Profile_ number is not used: ProfileIndex is the profile's position.
@@ -298,7 +287,6 @@ namespace RalvaNia
                                 // no partial colour set is assigned.
                                 try
                                 {
-                                    int count = 0;
                                     string strColor = "";
 
                                     DevicePage.KbColorStruct Kbcolor = new DevicePage.KbColorStruct();
@@ -326,8 +314,6 @@ namespace RalvaNia
 
                                         strColor = subcolor.Attributes["Group_KbAll"].Value;
                                         Kbcolor.Group_KbAll.Add(MyColorTranslator(strColor));
-
-                                        count++;
                                     }
 
                                     _profile.kbColorData = Kbcolor;
@@ -354,15 +340,11 @@ namespace RalvaNia
         /// </summary>
         private static System.Windows.Media.Color MyColorTranslator(string strColor)
         {
-            System.Windows.Media.Color winColor;
-
             System.Drawing.Color result = System.Drawing.ColorTranslator.FromHtml(strColor);
             // FromRgb drops the alpha channel that WPF's Color.ToString() writes as #AARRGGBB, so
             // every loaded colour is opaque. For example, "#80112233" comes back with R=0x11,
             // G=0x22, B=0x33 and A=0xFF.
-            winColor = System.Windows.Media.Color.FromRgb(result.R, result.G, result.B);
-
-            return winColor;
+            return System.Windows.Media.Color.FromRgb(result.R, result.G, result.B);
         }
 
 
@@ -381,11 +363,10 @@ namespace RalvaNia
 
             XmlNodeList root = xmlDoc.SelectNodes("root");                                 // root 下 Profile_X  複數 表示有幾個Porfile
 
-            int Tmpcount = root.Count;
             // The position of each profile among root's children, which is its ProfileIndex.
             int profilePosition = 0;
 
-            for (int i = 0; i < Tmpcount; i++)
+            for (int i = 0; i < root.Count; i++)
             {
                 foreach (System.Xml.XmlNode profile in root.Item(i).ChildNodes)
                 {
@@ -426,13 +407,9 @@ namespace RalvaNia
                                         break;
 
                                     case KeyGlobal.KeyActionType.Text:
-                                        List<MacrokeyContent> tempMacroKey = new List<MacrokeyContent>();
-
                                         if (tempdata.Name.Contains("Start"))
                                         {
-                                            tempMacroKey.Clear();
-                                            tempMacroKey = AddMacroKeyData(tempdata, tempMacroKey, KeyGlobal.KeyActionType.Text);
-                                            _data.StartKey.AddRange(tempMacroKey);
+                                            _data.StartKey = AddMacroKeyData(tempdata, _data.StartKey, KeyGlobal.KeyActionType.Text);
                                         }
 
                                         if (tempdata.Name.Contains("Text"))
@@ -442,9 +419,7 @@ namespace RalvaNia
 
                                         if (tempdata.Name.Contains("SendKey"))
                                         {
-                                            tempMacroKey.Clear();
-                                            tempMacroKey = AddMacroKeyData(tempdata, tempMacroKey, KeyGlobal.KeyActionType.Text);
-                                            _data.SendKey.AddRange(tempMacroKey);
+                                            _data.SendKey = AddMacroKeyData(tempdata, _data.SendKey, KeyGlobal.KeyActionType.Text);
                                         }
                                         break;
                                 }
