@@ -43,12 +43,12 @@ namespace RalvaNia {
                 int SubIndex = 0;
 
                 foreach (KeyInfo keys in node.profileData) {
-                    // KeyIndex is advanced before NONE slots are skipped, so a Set_ number keeps
+                    // KeyIndex is advanced before NA slots are skipped, so a Set_ number keeps
                     // its slot position and gaps appear. The loaders never parse that number: they
                     // add sets in document order, so a skipped slot does not come back as a
                     // placeholder.
                     KeyIndex++;
-                    if (keys.ActionType == KeyGlobal.KeyActionType.NONE) {
+                    if (keys.ActionType == KeyGlobal.KeyActionType.NA) {
                         continue;
                     }
                     XmlElement SetNode = doc.CreateElement("Set_" + KeyIndex.ToString());
@@ -61,7 +61,7 @@ namespace RalvaNia {
                     ProfileNode.AppendChild(SetNode);
 
                     switch (keys.ActionType) {
-                        case KeyGlobal.KeyActionType.keypress:
+                        case KeyGlobal.KeyActionType.Macro:
                             // Index_ numbering restarts at 0 for each set. For example, a
                             // three-key macro gives Index_0, Index_1 and Index_2.
                             SubIndex = 0; 
@@ -76,14 +76,14 @@ namespace RalvaNia {
                                 SetNode.AppendChild(IndexNode);
                             }
                             break;
-                        case KeyGlobal.KeyActionType.launch:
+                        case KeyGlobal.KeyActionType.Program:
                             SubIndex = 0;
                             XmlElement PathNode = doc.CreateElement("Index_" + SubIndex.ToString());
                             PathNode.SetAttribute("AppPath", keys.AppPath);
                             PathNode.SetAttribute("AppEventId", keys.AppEventId.ToString());
                             SetNode.AppendChild(PathNode);
                             break;
-                        case KeyGlobal.KeyActionType.text:
+                        case KeyGlobal.KeyActionType.Text:
                             // StartKey 
                             SubIndex = 0;
                             foreach (MacrokeyContent content in keys.StartKey) {
@@ -163,19 +163,19 @@ namespace RalvaNia {
                                 keyInfoBuffer.IsKeypressDelay = Convert.ToBoolean(Convert.ToInt32(key.Attributes["IsKeypressDelay"].Value));
 
                                 foreach (XmlNode data in key.ChildNodes) {
-                                    // The switch runs once per child. For launch, Save2Xml writes
+                                    // The switch runs once per child. For Program, Save2Xml writes
                                     // a single Index_0 child, so its values are the ones kept.
                                     switch (keyInfoBuffer.ActionType) {
-                                        case KeyGlobal.KeyActionType.keypress:
-                                            keyInfoBuffer.MacroKey = AddMacroKeyData(data, keyInfoBuffer.MacroKey, KeyGlobal.KeyActionType.keypress);
+                                        case KeyGlobal.KeyActionType.Macro:
+                                            keyInfoBuffer.MacroKey = AddMacroKeyData(data, keyInfoBuffer.MacroKey, KeyGlobal.KeyActionType.Macro);
                                             break;
-                                        case KeyGlobal.KeyActionType.launch:
+                                        case KeyGlobal.KeyActionType.Program:
                                             keyInfoBuffer.AppPath = data.Attributes["AppPath"].Value;
                                             keyInfoBuffer.AppEventId = Convert.ToInt32(data.Attributes["AppEventId"].Value);
                                             break;
-                                        case KeyGlobal.KeyActionType.text:
+                                        case KeyGlobal.KeyActionType.Text:
                                             if (data.Name.Contains("StartKey") == true) {
-                                                keyInfoBuffer.StartKey = AddMacroKeyData(data, keyInfoBuffer.StartKey, KeyGlobal.KeyActionType.text);
+                                                keyInfoBuffer.StartKey = AddMacroKeyData(data, keyInfoBuffer.StartKey, KeyGlobal.KeyActionType.Text);
                                             }
 
                                             // Contains("Text") matches the Text element but not
@@ -186,7 +186,7 @@ namespace RalvaNia {
                                             }
 
                                             if (data.Name.Contains("SendKey") == true) {
-                                                keyInfoBuffer.SendKey = AddMacroKeyData(data, keyInfoBuffer.SendKey, KeyGlobal.KeyActionType.text);
+                                                keyInfoBuffer.SendKey = AddMacroKeyData(data, keyInfoBuffer.SendKey, KeyGlobal.KeyActionType.Text);
                                             }
 
                                             break;
@@ -243,14 +243,14 @@ namespace RalvaNia {
                                 
                                 foreach (XmlNode data in key.ChildNodes) {
                                     switch (keyInfoBuffer.ActionType) {
-                                        case KeyGlobal.KeyActionType.keypress:
-                                            keyInfoBuffer.MacroKey = AddMacroKeyData(data, keyInfoBuffer.MacroKey, KeyGlobal.KeyActionType.keypress);
+                                        case KeyGlobal.KeyActionType.Macro:
+                                            keyInfoBuffer.MacroKey = AddMacroKeyData(data, keyInfoBuffer.MacroKey, KeyGlobal.KeyActionType.Macro);
                                             break;
-                                        case KeyGlobal.KeyActionType.launch:
+                                        case KeyGlobal.KeyActionType.Program:
                                             keyInfoBuffer.AppPath = data.Attributes["AppPath"].Value;
                                             keyInfoBuffer.AppEventId = Convert.ToInt32(data.Attributes["AppEventId"].Value);
                                             break;
-                                        case KeyGlobal.KeyActionType.text:
+                                        case KeyGlobal.KeyActionType.Text:
                                             List<MacrokeyContent> macroKeyBUffer = new List<MacrokeyContent>();
 
                                             // Matches on "Start" where LoadXml matches "StartKey".
@@ -258,7 +258,7 @@ namespace RalvaNia {
                                             // writes.
                                             if (data.Name.Contains("Start") == true) {
                                                 macroKeyBUffer.Clear();
-                                                macroKeyBUffer = AddMacroKeyData(data, macroKeyBUffer, KeyGlobal.KeyActionType.text);
+                                                macroKeyBUffer = AddMacroKeyData(data, macroKeyBUffer, KeyGlobal.KeyActionType.Text);
                                                 // AddMacroKeyData appends exactly one entry to the
                                                 // empty list, so index 0 is that entry. A StartKey
                                                 // element therefore adds one key per element, as in
@@ -272,7 +272,7 @@ namespace RalvaNia {
 
                                             if (data.Name.Contains("SendKey") == true) {
                                                 macroKeyBUffer.Clear();
-                                                macroKeyBUffer = AddMacroKeyData(data, macroKeyBUffer, KeyGlobal.KeyActionType.text);
+                                                macroKeyBUffer = AddMacroKeyData(data, macroKeyBUffer, KeyGlobal.KeyActionType.Text);
                                                 keyInfoBuffer.SendKey.Add(macroKeyBUffer[0]);
                                             }
                                             break;
@@ -310,9 +310,9 @@ namespace RalvaNia {
             content.KeyDelay = Convert.ToInt32(data.Attributes["KeyDelay"].Value);
             content.KeyDisplay = data.Attributes["KeyDisplay"].Value;
 
-            // KeysGroup is written only for keypress macros. StartKey and SendKey elements lack
+            // KeysGroup is written only for Macro actions. StartKey and SendKey elements lack
             // it, so reading it for text actions would throw.
-            if (action == KeyGlobal.KeyActionType.keypress) {
+            if (action == KeyGlobal.KeyActionType.Macro) {
                 content.KeysGroup = Convert.ToInt32(data.Attributes["KeysGroup"].Value);
             }
 
