@@ -84,14 +84,14 @@ namespace RalvaNia
             InitializeComponent();
             //Check if windows profile exist
 
-            string appDataFile = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\ComboKey";
+            string profileFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\ComboKey";
 
-            if (!Directory.Exists(appDataFile))
+            if (!Directory.Exists(profileFolder))
             {
-                Directory.CreateDirectory(appDataFile);
+                Directory.CreateDirectory(profileFolder);
             }
 
-            xmlFileName = appDataFile + @"\" + xmlFileName;
+            xmlFileName = profileFolder + @"\" + xmlFileName;
 
             // pageMacro must exist before CheckKbColorSupport, which configures its color tab.
             pageMacro = new Page_Macro();
@@ -872,7 +872,7 @@ namespace RalvaNia
                 //clear first
                 pageMacro.ResetUi();
                 // The page is reset before loading so keys from the previous profile don't remain.
-                pageMacro.UpdateDevice(1,
+                pageMacro.UpdateDevice((int)KeyGlobal.DeviceType.Keyboard,
                     _profileInfo[index].IsKbEnable,_profileInfo[index].IsMouseEnable);
 
                 pageMacro.LoadUi(_profileInfo[index].profileData);
